@@ -137,6 +137,7 @@ namespace CustomColorPicker
 		{
 			ColorPicker colorPicker
 				= (ColorPicker)d;
+			colorPicker.miniPreview.previewColor = (Color)e.NewValue;
 		}
 
 		private static void OnInitialColorPropertyChanged(DependencyObject d,
@@ -144,6 +145,7 @@ namespace CustomColorPicker
 		{
 			ColorPicker colorPicker
 				= (ColorPicker)d;
+			colorPicker.miniPreview.originalColor = (Color)e.NewValue;
 		}
 
 

@@ -11,7 +11,7 @@ using CustomColorPicker;
 public partial class ControlMenu : Window
 {
 	// Because I'm not carrying around 3 references
-	DrawLineTest dlt;
+	MainWindow dlt;
 	/// <summary>
 	/// Raised after every picker's alpha has been copied into GraphDrawer.Settings, so a listener
 	/// reads all eight colours already updated.
@@ -21,7 +21,7 @@ public partial class ControlMenu : Window
 	/// The window only writes static GraphDrawer.Settings; dlt is kept just to ask its graphDrawer
 	/// to repaint. With a null dlt the checkbox handlers do nothing at all.
 	/// </summary>
-	public ControlMenu(DrawLineTest dlt)
+	public ControlMenu(MainWindow dlt)
 	{
 		this.dlt = dlt;
 
@@ -29,6 +29,16 @@ public partial class ControlMenu : Window
 		// controls it creates.
 		InitializeComponent();
 		InitializeColorPickers();
+
+		// The checkboxes start as the layers are drawn.
+		enhancedGraphCheckBox.IsChecked = GraphDrawer.Settings.enhancedGraphVisible;
+		graphEdgesCheckBox.IsChecked = GraphDrawer.Settings.graphEdgesVisible;
+		segmentsCheckBox.IsChecked = GraphDrawer.Settings.segmentsVisible;
+		controlMeshEdges.IsChecked = GraphDrawer.Settings.controlMeshEdgesVisible;
+		controlPointsCheckbox.IsChecked = GraphDrawer.Settings.controlPointsVisible;
+		controlMeshCheckbox.IsChecked = GraphDrawer.Settings.controlMeshVisible;
+		kdePeakCheckbox.IsChecked = GraphDrawer.Settings.kernelPeaksVisible;
+		mergedSegmentCheckbox.IsChecked = GraphDrawer.Settings.mergedSegmentsVisible;
     }
 
 	/// <summary>

@@ -21,10 +21,13 @@ namespace EdgeClustering
 	    private ScaleTransform transform;
 	    private Graph _graph;
         private GraphDrawer gdrawer;
+        internal GraphDrawer graphDrawer { get { return gdrawer; } }
 
         public void LoadGraph(string filename)
         {
-
+            _graph = new Graph(filename);
+            gdrawer.Graph = _graph;
+            this.gdrawer.InvalidateVisual();
         }
 
         public void LoadRandomGraph()
@@ -267,6 +270,13 @@ namespace EdgeClustering
                 var filename = dlg.FileName;
                 _graph.WriteXMLGraph(filename);
             }
+	    }
+
+	    private void ControlMenu_Click(object sender, RoutedEventArgs e)
+	    {
+            var controlMenu = new ControlMenu(this);
+            controlMenu.OnColorAlphaChanged = this.gdrawer.InvalidateVisual;
+            controlMenu.Show();
 	    }
 
 	    private void Compute_Click(object sender, RoutedEventArgs e)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Triangulator.Geometry;
+using Point = System.Windows.Point;
 namespace EdgeClustering
 {
     public class MergedSegment : IEquatable<MergedSegment>
