@@ -16,9 +16,9 @@ namespace CustomColorPicker
 
 		private bool isMouseDown = false;
 		/// <summary>
-		/// Static, so every picker instance reads and writes the same opacity value.
+		/// This picker's own opacity; it starts as the opacity slider does.
 		/// </summary>
-		static double graphColor = 0d;
+		double graphColor = 1d;
 		public double GraphColor { get => graphColor; set => graphColor = value; }
 
 		public static readonly DependencyProperty PickerColorProperty =
@@ -180,8 +180,8 @@ namespace CustomColorPicker
 		private void miniPreview_Click(Object sender, RoutedEventArgs e)
 		{
 
-			// Copies the slider into the shared static, which ControlMenu reads as GraphColor when
-			// it recomputes alpha.
+			// Copies the slider into this picker's opacity, which ControlMenu reads as GraphColor
+			// when it recomputes alpha.
 			graphColor = miniPreview.opacitySlider.Value;
 		
 			// The current colour becomes the new initial colour, so the toggle's original swatch

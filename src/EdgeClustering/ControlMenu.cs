@@ -88,8 +88,7 @@ public partial class ControlMenu : Window
 
 		GraphDrawer.Settings.EnhancedGraphColor = enhancedGraphColorPicker.pickerColor;
 
-		// GraphColor is backed by one static field shared by every ColorPicker, so all eight
-		// layers receive the same alpha here.
+		// Each ColorPicker keeps its own GraphColor, so every layer keeps its own alpha here.
 		graphColorPicker.pickerColor = Color.FromArgb((byte)(graphColorPicker.GraphColor * 255d),
 			graphColorPicker.pickerColor.R,
 			graphColorPicker.pickerColor.G,
