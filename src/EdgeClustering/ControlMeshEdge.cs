@@ -3,7 +3,7 @@ using System.Windows;
 
 namespace EdgeClustering
 {
-	class ControlMeshEdge
+	class ControlMeshEdge : System.IEquatable<ControlMeshEdge>
 	{
 		private ControlMeshVertex v1;
 		private ControlMeshVertex v2;
@@ -42,6 +42,14 @@ namespace EdgeClustering
 			this.v2 = v2;
 
 			UpdateBoundingBox();
+		}
+
+		/// <summary>
+		/// Direction is ignored, so a side shared by two triangles is the same edge from either.
+		/// </summary>
+		public bool Equals(ControlMeshEdge other)
+		{
+			return (v1.Equals(other.v1) && v2.Equals(other.v2)) || (v1.Equals(other.v2) && v2.Equals(other.v1));
 		}
 
 		/// <summary>

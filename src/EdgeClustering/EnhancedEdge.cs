@@ -38,9 +38,7 @@ namespace EdgeClustering
 		{
 			List<ControlMeshVertex> sorted = new List<ControlMeshVertex>();
 
-			// Only points closer than 1000 are selected; when none is, minIndex keeps its last
-			// value from the previous pass.
-			double 	minDist = 1000;
+			double 	minDist = double.MaxValue;
 			int sortedPoints = controlPoints.Count;
 			int minIndex = 0;
 			for (int k = 0; k < sortedPoints; ++k)
@@ -60,7 +58,7 @@ namespace EdgeClustering
 				}
 				sorted.Add(controlPoints[minIndex]);
 				controlPoints.RemoveAt(minIndex);
-				minDist = 1000;
+				minDist = double.MaxValue;
 			}
 			controlPoints = sorted;
 		}

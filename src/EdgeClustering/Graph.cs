@@ -272,7 +272,7 @@ namespace EdgeClustering
                     grid[x, y].Add(angle);
                 }
             else
-                for (x--; x > Bx; x--) // fill in-between areas
+                for (; x > Bx; x--) // fill in-between areas
                 {
                     int y = (int)(Ay + (x - Ax) * delta_invert);
                     if (y < 0 || y >= grid.GetLength(1) || y > ur_y || y < br_y || x < 1)
@@ -301,7 +301,7 @@ namespace EdgeClustering
                     grid[a, b].Add(angle);
                 }
             else
-                for (b--; b > By; b--) // fill in-between areas in the other way: by height, instead of by width
+                for (; b > By; b--) // fill in-between areas in the other way: by height, instead of by width
                 {
                     int a = (int)((b - Ay) / delta_invert + Ax);
                     if (a < 0 || a >= grid.GetLength(0) || a > ur_x || a < br_x || b < 1)

@@ -166,9 +166,16 @@ namespace EdgeClustering
             {
                 // get file name
                 string filename = dlg.FileName;
-                // If the dialog is cancelled, the current graph is kept, and the lines below
-                // simply redraw it.
-                _graph = new Graph(filename);
+                // If the dialog is cancelled or the file cannot be read, the current graph is
+                // kept, and the lines below simply redraw it.
+                try
+                {
+                    _graph = new Graph(filename);
+                }
+                catch (Exception)
+                {
+                    MessageBox.Show("Unable to load a graph from the file.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
 
             // set graph to drawer and redraw

@@ -323,8 +323,8 @@ namespace EdgeClustering
 
             // Each end is moved onto the cell border where the line leaves the cell, first trying
             // a vertical side and then a horizontal one; an offset outside 0..1 means the line
-            // misses that side.
-            if (k > 0)
+            // misses that side. A level line (k of 0) takes the rising case's sides.
+            if (k >= 0)
             {
                 y = CalculateYPos(E1.X, k, xCenter, yCenter);
                 if (y - E1.Y <= 1 && y - E1.Y >= 0)

@@ -117,9 +117,14 @@ namespace EdgeClustering
 
         public bool Equals(SimpleEdge other)
         {
-            // Direction is ignored, so A-B equals B-A, matching the orientation-free angle;
-            // GetHashCode is not overridden to match this.
+            // Direction is ignored, so A-B equals B-A, matching the orientation-free angle.
             return (this.A.Equals(other.A) && this.B.Equals(other.B)) || (this.A.Equals(other.B) && this.B.Equals(other.A));
+        }
+
+        public override int GetHashCode()
+        {
+            // XOR is symmetric, so A-B and B-A hash alike, as Equals requires.
+            return this.A.GetHashCode() ^ this.B.GetHashCode();
         }
     }
 }

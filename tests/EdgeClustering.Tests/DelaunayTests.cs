@@ -37,5 +37,16 @@ namespace EdgeClustering.Tests
             var vertices = new List<ControlMeshVertex> { new ControlMeshVertex(0, 0), new ControlMeshVertex(1, 1) };
             Assert.Null(Delaunay.Triangulate(vertices));
         }
+
+        [Fact]
+        public void SideSharedByTwoTrianglesIsOneMeshEdge()
+        {
+            ControlMeshVertex a = new ControlMeshVertex(0, 0), b = new ControlMeshVertex(4, 2), c = new ControlMeshVertex(4, 0);
+            var edges = new List<ControlMeshEdge> { new ControlMeshEdge(ref a, ref b) };
+
+            // ControlMesh.CalculateControlMesh lists a triangle side only when Contains misses it.
+            Assert.Contains(new ControlMeshEdge(ref b, ref a), edges);
+            Assert.DoesNotContain(new ControlMeshEdge(ref a, ref c), edges);
+        }
     }
 }
