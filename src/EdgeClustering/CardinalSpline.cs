@@ -42,7 +42,7 @@ namespace EdgeClustering
                 split[0] = points[i];
                 split[1] = points[i + 1];
                 split[2] = points[i + 2];
-                Point[] p = CaclculateCurve(split, tensionCorrected);
+                Point[] p = CalculateCurve(split, tensionCorrected);
                 controlPoints[3 * i + 2] = p[0];
                 controlPoints[3 * i + 3] = points[i + 1];
                 controlPoints[3 * i + 4] = p[1];
@@ -64,15 +64,15 @@ namespace EdgeClustering
         }
 
         //p[0] ---> p[1] ---> p[2]
-        private static Point[] CaclculateCurve(Point[] p, double tension)
+        private static Point[] CalculateCurve(Point[] p, double tension)
         {
-            double make0XP1 = p[2].X - p[0].X;
-            double make0YP1 = p[2].Y - p[0].Y;
+            double deltaX = p[2].X - p[0].X;
+            double deltaY = p[2].Y - p[0].Y;
             Point[] points = new Point[2];
-            points[0] = new Point(p[1].X - make0XP1 * tension,
-                p[1].Y - make0YP1 * tension);
-            points[1] = new Point(p[1].X + make0XP1 * tension,
-                p[1].Y + make0YP1 * tension);
+            points[0] = new Point(p[1].X - deltaX * tension,
+                p[1].Y - deltaY * tension);
+            points[1] = new Point(p[1].X + deltaX * tension,
+                p[1].Y + deltaY * tension);
             return points;
         }
 
