@@ -102,8 +102,6 @@ namespace EdgeClustering
 					}
 					else
 					{
-						double sX = (p1.X - p3.X) / p5.X;
-
 						double intY = p3.Y + p5.Y / p5.X * (p1.X - p3.X);
 						intersection = new Vector(p1.X, intY);
 					}

@@ -243,7 +243,6 @@ namespace EdgeClustering
             // Starts from the cell of endpoint A and walks towards B, first by column and then by
             // row.
             int x = (int)Ax;
-            double delta_invert = deltavalue;
 
             System.Console.WriteLine("(" + Ax + ", " + Ay + ") - (" + Bx + ", " + By + ")");
 
@@ -262,7 +261,7 @@ namespace EdgeClustering
                 {
                     // The row is read from the line at the column's left boundary; the
                     // bounding-box check keeps it inside the edge's own rows.
-                    int y = (int)(Ay + (x - Ax) * delta_invert);
+                    int y = (int)(Ay + (x - Ax) * deltavalue);
 
                     if (y < 0 || y >= grid.GetLength(1) || y > ur_y || y < br_y)
                         continue; // bad code fix in order not to create large indices
@@ -274,7 +273,7 @@ namespace EdgeClustering
             else
                 for (; x > Bx; x--) // fill in-between areas
                 {
-                    int y = (int)(Ay + (x - Ax) * delta_invert);
+                    int y = (int)(Ay + (x - Ax) * deltavalue);
                     if (y < 0 || y >= grid.GetLength(1) || y > ur_y || y < br_y || x < 1)
                         continue; // bad code fix in order not to create large indices
 
@@ -291,7 +290,7 @@ namespace EdgeClustering
                 {
                     // Dividing by the slope gives the column where the line crosses row boundary
                     // b; an infinite slope puts it at Ax.
-                    int a = (int)((b - Ay) / delta_invert + Ax);
+                    int a = (int)((b - Ay) / deltavalue + Ax);
 
                     if (a < 0 || a >= grid.GetLength(0) || a > ur_x || a < br_x)
                         continue; // bad code fix in order not to create large indices
@@ -303,7 +302,7 @@ namespace EdgeClustering
             else
                 for (; b > By; b--) // fill in-between areas in the other way: by height, instead of by width
                 {
-                    int a = (int)((b - Ay) / delta_invert + Ax);
+                    int a = (int)((b - Ay) / deltavalue + Ax);
                     if (a < 0 || a >= grid.GetLength(0) || a > ur_x || a < br_x || b < 1)
                         continue; // bad code fix in order not to create large indices
 

@@ -142,8 +142,7 @@ class GraphDrawer : FrameworkElement
 		{
 			List<Point> controlPoints = new List<Point>();
 
-			var p1 = edge.A;
-			var o1 = new ControlMeshVertex(p1.X, edge.A.Y);
+			var o1 = new ControlMeshVertex(edge.A.X, edge.A.Y);
 
 
 			var o2 = new ControlMeshVertex(edge.B.X, edge.B.Y);

@@ -64,10 +64,9 @@ namespace EdgeClustering
 
 			foreach (double val in angles)
 			{
-				double doubleValue = (double)val;
 				// Angles must lie in [0, 180]; 180 is the same line as 0 and falls into bucket 0,
 				// while negatives index outside the histogram and throw.
-				int value = (int)Math.Floor(doubleValue * histogramSize / 180.0) % histogramSize;
+				int value = (int)Math.Floor(val * histogramSize / 180.0) % histogramSize;
 				histogram[value]++;
 			}
 

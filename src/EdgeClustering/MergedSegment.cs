@@ -87,7 +87,7 @@ namespace EdgeClustering
             double yCenter = (maxY + minY) / 2.0;
             // d is half the larger side of the box, rounded up; for a box 3 wide and 4 high, (4 +
             // 1) / 2 gives 2, so the search rings reach every cell of the box.
-            int d = ((int)Math.Max(maxX - minX, maxY - minY) + 1) / 2;
+            int d = (Math.Max(maxX - minX, maxY - minY) + 1) / 2;
 
             // k is the slope of the edge, which runs at right angles to the average angle; an
             // average of 30 degrees gives 120 degrees and k of about -1.73.
@@ -329,7 +329,7 @@ namespace EdgeClustering
                 y = CalculateYPos(E1.X, k, xCenter, yCenter);
                 if (y - E1.Y <= 1 && y - E1.Y >= 0)
                 {
-                    p1.X = (double)E1.X;
+                    p1.X = E1.X;
                     p1.Y = y;
                 }
                 else
@@ -340,7 +340,7 @@ namespace EdgeClustering
                         Console.WriteLine("Something's wrong! - MergedSegments#CalculateMeshEdge():[calculate exact coordinates]");
                     }
                     p1.X = x;
-                    p1.Y = (double)E1.Y;
+                    p1.Y = E1.Y;
                 }
 
                 // The far end uses E2.X + 1 because the right end cell is left through its right
@@ -348,7 +348,7 @@ namespace EdgeClustering
                 y = CalculateYPos(E2.X + 1, k, xCenter, yCenter);
                 if (y - E2.Y <= 1 && y - E2.Y >= 0)
                 {
-                    p2.X = (double)E2.X + 1;
+                    p2.X = E2.X + 1;
                     p2.Y = y;
                 }
                 else
@@ -359,7 +359,7 @@ namespace EdgeClustering
                         Console.WriteLine("Something's wrong! - MergedSegments#CalculateMeshEdge():[calculate exact coordinates]");
                     }
                     p2.X = x;
-                    p2.Y = (double)E2.Y + 1;
+                    p2.Y = E2.Y + 1;
                 }
             }
             else if (k < 0)
@@ -371,7 +371,7 @@ namespace EdgeClustering
                     y = CalculateYPos(E1.X + 1, k, xCenter, yCenter);
                     if (y - E1.Y <= 1 && y - E1.Y >= 0)
                     {
-                        p1.X = (double)E1.X + 1;
+                        p1.X = E1.X + 1;
                         p1.Y = y;
                     }
                     else
@@ -382,13 +382,13 @@ namespace EdgeClustering
                             Console.WriteLine("Something's wrong! - MergedSegments#CalculateMeshEdge():[calculate exact coordinates]");
                         }
                         p1.X = x;
-                        p1.Y = (double)E1.Y;
+                        p1.Y = E1.Y;
                     }
 
                     y = CalculateYPos(E2.X, k, xCenter, yCenter);
                     if (y - E2.Y <= 1 && y - E2.Y >= 0)
                     {
-                        p2.X = (double)E2.X;
+                        p2.X = E2.X;
                         p2.Y = y;
                     }
                     else
@@ -399,7 +399,7 @@ namespace EdgeClustering
                             Console.WriteLine("Something's wrong! - MergedSegments#CalculateMeshEdge():[calculate exact coordinates]");
                         }
                         p2.X = x;
-                        p2.Y = (double)E2.Y + 1;
+                        p2.Y = E2.Y + 1;
                     }
                 }
                 else
@@ -407,7 +407,7 @@ namespace EdgeClustering
                     y = CalculateYPos(E1.X, k, xCenter, yCenter);
                     if (y - E1.Y <= 1 && y - E1.Y >= 0)
                     {
-                        p1.X = (double)E1.X;
+                        p1.X = E1.X;
                         p1.Y = y;
                     }
                     else
@@ -418,13 +418,13 @@ namespace EdgeClustering
                             Console.WriteLine("Something's wrong! - MergedSegments#CalculateMeshEdge():[calculate exact coordinates]");
                         }
                         p1.X = x;
-                        p1.Y = (double)E1.Y + 1;
+                        p1.Y = E1.Y + 1;
                     }
 
                     y = CalculateYPos(E2.X + 1, k, xCenter, yCenter);
                     if (y - E2.Y <= 1 && y - E2.Y >= 0)
                     {
-                        p2.X = (double)E2.X + 1;
+                        p2.X = E2.X + 1;
                         p2.Y = y;
                     }
                     else
@@ -435,7 +435,7 @@ namespace EdgeClustering
                             Console.WriteLine("Something's wrong! - MergedSegments#CalculateMeshEdge():[calculate exact coordinates]");
                         }
                         p2.X = x;
-                        p2.Y = (double)E2.Y;
+                        p2.Y = E2.Y;
                     }
                 }
             }

@@ -47,8 +47,8 @@ namespace Triangulator
 			double dx = xmax - xmin;
 			double dy = ymax - ymin;
 			double dmax = (dx > dy) ? dx : dy;
-			double xmid = (xmax + xmin) * 0.5f;
-			double ymid = (ymax + ymin) * 0.5f;
+			double xmid = (xmax + xmin) * 0.5;
+			double ymid = (ymax + ymin) * 0.5;
 
 			// Three super-triangle points enclosing all input, at indices nv..nv+2; they are
 			// removed again before return, so the caller's list is restored.
@@ -143,7 +143,7 @@ namespace Triangulator
 				m2 = -(p3.X - p2.X) / (p3.Y - p2.Y);
 				mx2 = (p2.X + p3.X) * 0.5;
 				my2 = (p2.Y + p3.Y) * 0.5;
-				xc = (p2.X + p1.X) * 0.5f;
+				xc = (p2.X + p1.X) * 0.5;
 				yc = m2 * (xc - mx2) + my2;
 			}
 			else if (Math.Abs(p3.Y - p2.Y) < double.Epsilon)
