@@ -18,8 +18,8 @@ namespace CustomColorPicker
 		/// <summary>
 		/// This picker's own opacity; it starts as the opacity slider does.
 		/// </summary>
-		double graphColor = 1d;
-		public double GraphColor { get => graphColor; set => graphColor = value; }
+		double colorOpacity = 1d;
+		public double ColorOpacity { get => colorOpacity; set => colorOpacity = value; }
 
 		public static readonly DependencyProperty PickerColorProperty =
 			DependencyProperty.Register(
@@ -167,22 +167,22 @@ namespace CustomColorPicker
 		/// Resets both colours to the same fixed RGB and pushes the given alpha into the preview's
 		/// slider.
 		/// </summary>
-		public void InitializeMyStuff(double graphColorAlpha)
+		public void ResetColors(double opacity)
 		{
 
 			SetValue(InitialColorProperty, Color.FromRgb(4, 86, 255));
 			SetValue(PickerColorProperty, Color.FromRgb(4, 86, 255));
 
-			miniPreview.opacitySlider.Value = graphColorAlpha;
+			miniPreview.opacitySlider.Value = opacity;
 		}
 
 
 		private void miniPreview_Click(Object sender, RoutedEventArgs e)
 		{
 
-			// Copies the slider into this picker's opacity, which ControlMenu reads as GraphColor
+			// Copies the slider into this picker's opacity, which ControlMenu reads as ColorOpacity
 			// when it recomputes alpha.
-			graphColor = miniPreview.opacitySlider.Value;
+			colorOpacity = miniPreview.opacitySlider.Value;
 		
 			// The current colour becomes the new initial colour, so the toggle's original swatch
 			// follows the choice.

@@ -11,19 +11,19 @@ using CustomColorPicker;
 public partial class ControlMenu : Window
 {
 	// Because I'm not carrying around 3 references
-	MainWindow dlt;
+	MainWindow mainWindow;
 	/// <summary>
 	/// Raised after every picker's alpha has been copied into GraphDrawer.Settings, so a listener
 	/// reads all eight colours already updated.
 	/// </summary>
 	public Action OnColorAlphaChanged;
 	/// <summary>
-	/// The window only writes static GraphDrawer.Settings; dlt is kept just to ask its graphDrawer
-	/// to repaint. With a null dlt the checkbox handlers do nothing at all.
+	/// The window only writes static GraphDrawer.Settings; mainWindow is kept just to ask its
+	/// graphDrawer to repaint. With a null mainWindow the checkbox handlers do nothing at all.
 	/// </summary>
-	public ControlMenu(MainWindow dlt)
+	public ControlMenu(MainWindow mainWindow)
 	{
-		this.dlt = dlt;
+		this.mainWindow = mainWindow;
 
 		// InitializeComponent must run first, since InitializeColorPickers reads the picker
 		// controls it creates.
@@ -79,59 +79,59 @@ public partial class ControlMenu : Window
 	private void graphicColorChanged(Object sender, EventArgs e)
 	{
 
-		// GraphColor is a 0..1 fraction scaled to a byte: 0.5 gives alpha 127 after truncation.
+		// ColorOpacity is a 0..1 fraction scaled to a byte: 0.5 gives alpha 127 after truncation.
 		// Only alpha changes; RGB is kept from the picker.
-		enhancedGraphColorPicker.pickerColor = Color.FromArgb((byte)(enhancedGraphColorPicker.GraphColor * 255d),
+		enhancedGraphColorPicker.pickerColor = Color.FromArgb((byte)(enhancedGraphColorPicker.ColorOpacity * 255d),
 			enhancedGraphColorPicker.pickerColor.R,
 			enhancedGraphColorPicker.pickerColor.G,
 			enhancedGraphColorPicker.pickerColor.B);
 
 		GraphDrawer.Settings.EnhancedGraphColor = enhancedGraphColorPicker.pickerColor;
 
-		// Each ColorPicker keeps its own GraphColor, so every layer keeps its own alpha here.
-		graphColorPicker.pickerColor = Color.FromArgb((byte)(graphColorPicker.GraphColor * 255d),
+		// Each ColorPicker keeps its own ColorOpacity, so every layer keeps its own alpha here.
+		graphColorPicker.pickerColor = Color.FromArgb((byte)(graphColorPicker.ColorOpacity * 255d),
 			graphColorPicker.pickerColor.R,
 			graphColorPicker.pickerColor.G,
 			graphColorPicker.pickerColor.B);
 
 		GraphDrawer.Settings.GraphColor = graphColorPicker.pickerColor;
 
-		segmentsColorPicker.pickerColor = Color.FromArgb((byte)(segmentsColorPicker.GraphColor * 255d),
+		segmentsColorPicker.pickerColor = Color.FromArgb((byte)(segmentsColorPicker.ColorOpacity * 255d),
 			segmentsColorPicker.pickerColor.R,
 			segmentsColorPicker.pickerColor.G,
 			segmentsColorPicker.pickerColor.B);
 
 		GraphDrawer.Settings.SegmentsColor = segmentsColorPicker.pickerColor;
 
-		mergedSegmentsColorPicker.pickerColor = Color.FromArgb((byte)(mergedSegmentsColorPicker.GraphColor * 255d),
+		mergedSegmentsColorPicker.pickerColor = Color.FromArgb((byte)(mergedSegmentsColorPicker.ColorOpacity * 255d),
 			mergedSegmentsColorPicker.pickerColor.R,
 			mergedSegmentsColorPicker.pickerColor.G,
 			mergedSegmentsColorPicker.pickerColor.B);
 
 		GraphDrawer.Settings.MergedSegmentsColor = mergedSegmentsColorPicker.pickerColor;
 
-		kernelPeakColorPicker.pickerColor = Color.FromArgb((byte)(kernelPeakColorPicker.GraphColor * 255d),
+		kernelPeakColorPicker.pickerColor = Color.FromArgb((byte)(kernelPeakColorPicker.ColorOpacity * 255d),
 			kernelPeakColorPicker.pickerColor.R,
 			kernelPeakColorPicker.pickerColor.G,
 			kernelPeakColorPicker.pickerColor.B);
 
 		GraphDrawer.Settings.KDEPeakColor = kernelPeakColorPicker.pickerColor;
 
-		meshEdgesColorPicker.pickerColor = Color.FromArgb((byte)(meshEdgesColorPicker.GraphColor * 255d),
+		meshEdgesColorPicker.pickerColor = Color.FromArgb((byte)(meshEdgesColorPicker.ColorOpacity * 255d),
 			meshEdgesColorPicker.pickerColor.R,
 			meshEdgesColorPicker.pickerColor.G,
 			meshEdgesColorPicker.pickerColor.B);
 
 		GraphDrawer.Settings.ControlMeshEdgesColor = meshEdgesColorPicker.pickerColor;
 
-		controlPointsColorPicker.pickerColor = Color.FromArgb((byte)(controlPointsColorPicker.GraphColor * 255d),
+		controlPointsColorPicker.pickerColor = Color.FromArgb((byte)(controlPointsColorPicker.ColorOpacity * 255d),
 			controlPointsColorPicker.pickerColor.R,
 			controlPointsColorPicker.pickerColor.G,
 			controlPointsColorPicker.pickerColor.B);
 
 		GraphDrawer.Settings.ControlPointsColor = controlPointsColorPicker.pickerColor;
 
-		controlMeshColorPicker.pickerColor = Color.FromArgb((byte)(controlMeshColorPicker.GraphColor * 255d),
+		controlMeshColorPicker.pickerColor = Color.FromArgb((byte)(controlMeshColorPicker.ColorOpacity * 255d),
 			controlMeshColorPicker.pickerColor.R,
 			controlMeshColorPicker.pickerColor.G,
 			controlMeshColorPicker.pickerColor.B);
@@ -150,91 +150,91 @@ public partial class ControlMenu : Window
 	/// </summary>
 	private void enhancedGraphCheckBoxOnChecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.enhancedGraphVisible = true;
 			var refAsCheckbox = sender as CheckBox;
 			// Setting IsChecked to the value it already has raises no second event, so this does
 			// not recurse.
 			refAsCheckbox.IsChecked = true;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 
 	private void graphEdgesCheckBoxOnChecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.graphEdgesVisible = true;
 			var refAsCheckbox = sender as CheckBox;
 			refAsCheckbox.IsChecked = true;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 
 	private void segmentsCheckBoxOnChecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.segmentsVisible = true;
 			var refAsCheckbox = sender as CheckBox;
 			refAsCheckbox.IsChecked = true;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 
 	private void controlMeshEdgesOnChecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.controlMeshEdgesVisible = true;
 			var refAsCheckbox = sender as CheckBox;
 			refAsCheckbox.IsChecked = true;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 
 	private void controlPointsCheckboxOnChecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.controlPointsVisible = true;
 			var refAsCheckbox = sender as CheckBox;
 			refAsCheckbox.IsChecked = true;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 
 	private void controlMeshCheckboxOnChecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.controlMeshVisible = true;
 			var refAsCheckbox = sender as CheckBox;
 			refAsCheckbox.IsChecked = true;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 
 	private void kdePeakCheckboxOnChecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.kernelPeaksVisible = true;
 			var refAsCheckbox = sender as CheckBox;
 			refAsCheckbox.IsChecked = true;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 
 	private void mergedSegmentCheckboxOnChecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.mergedSegmentsVisible = true;
 			var refAsCheckbox = sender as CheckBox;
 			refAsCheckbox.IsChecked = true;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 
@@ -243,89 +243,89 @@ public partial class ControlMenu : Window
 	/// </summary>
 	private void enhancedGraphCheckBoxOnUnchecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.enhancedGraphVisible = false;
 			var refAsCheckbox = sender as CheckBox;
 			refAsCheckbox.IsChecked = false;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 
 	private void graphEdgesCheckBoxOnUnchecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.graphEdgesVisible = false;
 			var refAsCheckbox = sender as CheckBox;
 			refAsCheckbox.IsChecked = false;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 
 	private void segmentsCheckBoxOnUnchecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.segmentsVisible = false;
 			var refAsCheckbox = sender as CheckBox;
 			refAsCheckbox.IsChecked = false;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 
 	private void controlMeshEdgesOnUnchecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.controlMeshEdgesVisible = false;
 			var refAsCheckbox = sender as CheckBox;
 			refAsCheckbox.IsChecked = false;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 
 	private void controlPointsCheckboxOnUnchecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.controlPointsVisible = false;
 			var refAsCheckbox = sender as CheckBox;
 			refAsCheckbox.IsChecked = false;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 
 	private void controlMeshCheckboxOnUnchecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.controlMeshVisible = false;
 			var refAsCheckbox = sender as CheckBox;
 			refAsCheckbox.IsChecked = false;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 
 	private void kdePeakCheckboxOnUnchecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.kernelPeaksVisible = false;
 			var refAsCheckbox = sender as CheckBox;
 			refAsCheckbox.IsChecked = false;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 
 	private void mergedSegmentCheckboxOnUnchecked(Object sender, RoutedEventArgs e)
 	{
-		if (dlt != null)
+		if (mainWindow != null)
 		{
 			GraphDrawer.Settings.mergedSegmentsVisible = false;
 			var refAsCheckbox = sender as CheckBox;
 			refAsCheckbox.IsChecked = false;
-			dlt.graphDrawer.InvalidateVisual();
+			mainWindow.graphDrawer.InvalidateVisual();
 		}
 	}
 }

@@ -58,7 +58,7 @@ namespace EdgeClustering
 		/// </summary>
 		public void Intersect(ref List<EnhancedEdge> edges)
 		{
-			int[,] bbox;
+			int[,] edgeBox;
 			List<EnhancedEdge> intersectingEdges = new List<EnhancedEdge>();
 			List<Vector> intersectionPoints = new List<Vector>();
 			Vector p1 = new Vector(v1.X, v1.Y);
@@ -73,10 +73,10 @@ namespace EdgeClustering
 			Vector intersection;
 			for (int i = 0; i < edges.Count; i++)
 			{
-				bbox = CalculateBoundingBoxFor(edges[i]);
+				edgeBox = CalculateBoundingBoxFor(edges[i]);
 				// A cheap box overlap test rejects edges before the exact line intersection.
-				if (this.bbox[0, 0] <= bbox[0, 1] && this.bbox[0, 1] >= bbox[0, 0]
-					&& this.bbox[1, 0] <= bbox[1, 1] && this.bbox[1, 1] >= bbox[1, 0])
+				if (bbox[0, 0] <= edgeBox[0, 1] && bbox[0, 1] >= edgeBox[0, 0]
+					&& bbox[1, 0] <= edgeBox[1, 1] && bbox[1, 1] >= edgeBox[1, 0])
 				{
 					p3 = new Vector(edges[i].A.X, edges[i].A.Y);
 					p4 = new Vector(edges[i].B.X, edges[i].B.Y);

@@ -247,10 +247,10 @@ namespace EdgeClustering
             System.Console.WriteLine("(" + Ax + ", " + Ay + ") - (" + Bx + ", " + By + ")");
 
             // calculate sized of bounding box:
-            int br_x = (int)Math.Min(Ax, Bx);
-            int ur_x = (int)Math.Max(Ax, Bx);
-            int br_y = (int)Math.Min(Ay, By);
-            int ur_y = (int)Math.Max(Ay, By);
+            int minCellX = (int)Math.Min(Ax, Bx);
+            int maxCellX = (int)Math.Max(Ax, Bx);
+            int minCellY = (int)Math.Min(Ay, By);
+            int maxCellY = (int)Math.Max(Ay, By);
             // Negative coordinates would give a negative index here and throw.
             if (grid[x, (int)Ay] == null) // constant `y` search
                 grid[x, (int)Ay] = new ArrayList();
@@ -263,7 +263,7 @@ namespace EdgeClustering
                     // bounding-box check keeps it inside the edge's own rows.
                     int y = (int)(Ay + (x - Ax) * deltavalue);
 
-                    if (y < 0 || y >= grid.GetLength(1) || y > ur_y || y < br_y)
+                    if (y < 0 || y >= grid.GetLength(1) || y > maxCellY || y < minCellY)
                         continue; // bad code fix in order not to create large indices
 
                     if (grid[x, y] == null)
@@ -274,7 +274,7 @@ namespace EdgeClustering
                 for (; x > Bx; x--) // fill in-between areas
                 {
                     int y = (int)(Ay + (x - Ax) * deltavalue);
-                    if (y < 0 || y >= grid.GetLength(1) || y > ur_y || y < br_y || x < 1)
+                    if (y < 0 || y >= grid.GetLength(1) || y > maxCellY || y < minCellY || x < 1)
                         continue; // bad code fix in order not to create large indices
 
                     // Walking left, the cell is the one left of boundary x, hence x - 1 and the x
@@ -292,7 +292,7 @@ namespace EdgeClustering
                     // b; an infinite slope puts it at Ax.
                     int a = (int)((b - Ay) / deltavalue + Ax);
 
-                    if (a < 0 || a >= grid.GetLength(0) || a > ur_x || a < br_x)
+                    if (a < 0 || a >= grid.GetLength(0) || a > maxCellX || a < minCellX)
                         continue; // bad code fix in order not to create large indices
 
                     if (grid[a, b] == null)
@@ -303,7 +303,7 @@ namespace EdgeClustering
                 for (; b > By; b--) // fill in-between areas in the other way: by height, instead of by width
                 {
                     int a = (int)((b - Ay) / deltavalue + Ax);
-                    if (a < 0 || a >= grid.GetLength(0) || a > ur_x || a < br_x || b < 1)
+                    if (a < 0 || a >= grid.GetLength(0) || a > maxCellX || a < minCellX || b < 1)
                         continue; // bad code fix in order not to create large indices
 
                     // Walking down, the cell lies below boundary b, hence b - 1 and the b < 1

@@ -382,15 +382,15 @@ class GraphDrawer : FrameworkElement
 
 	public void DrawStreamGeometry(DrawingContext dc)
 	{
-		SolidColorBrush redSolidColorBrush = new SolidColorBrush(Colors.Black);
-		Pen redPen = new Pen(redSolidColorBrush, 4);
-		SolidColorBrush redGreenColorBrush = new SolidColorBrush(Colors.LightGreen);
-		Pen greenPen = new Pen(redGreenColorBrush, 4);
+		SolidColorBrush blackBrush = new SolidColorBrush(Colors.Black);
+		Pen blackPen = new Pen(blackBrush, 4);
+		SolidColorBrush greenBrush = new SolidColorBrush(Colors.LightGreen);
+		Pen greenPen = new Pen(greenBrush, 4);
 		Point[] points = {new Point(100,50), new Point(50,200), new Point(200,200),
 							  new Point(250,250), new Point(250,300)
 							 };
 
-		dc.DrawGeometry(null, redPen, CardinalSpline.CalculateCardinalSplinePath(points, 0.5));
+		dc.DrawGeometry(null, blackPen, CardinalSpline.CalculateCardinalSplinePath(points, 0.5));
 
 		foreach (Point p in points)
 		{

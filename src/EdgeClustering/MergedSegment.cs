@@ -545,13 +545,13 @@ namespace EdgeClustering
         /// </summary>
         public void AddMergedSegment(MergedSegment segment)
         {
-            double[] obs = MergeBorders(borders, segment.borders);
-            if (obs != null)
+            double[] mergedBorders = MergeBorders(borders, segment.borders);
+            if (mergedBorders != null)
             {
                 if(CheckConnectivity(segment))
                 {
                     segments.AddRange(segment.segments);
-                    borders = obs;
+                    borders = mergedBorders;
                     CalculateWeightedAverage();
                 }
             }

@@ -20,7 +20,7 @@ namespace Triangulator
 				return null;
 
 			// Cap on triangle count; passing it throws ApplicationException.
-			int max_edges = 4 * nv;
+			int maxTriangles = 4 * nv;
 
 			double xmin = Vertex[0].X;
 			double ymin = Vertex[0].Y;
@@ -100,7 +100,7 @@ namespace Triangulator
 
 					for (int j = 0; j < edges.Count; ++j)
 					{
-						if (triangles.Count >= max_edges) throw new ApplicationException("Exceeded maximum edges");
+						if (triangles.Count >= maxTriangles) throw new ApplicationException("Exceeded maximum edges");
 						// The hole is refilled with a fan of triangles from its boundary to point
 						// i.
 						triangles.Add(new Triangle(edges[j].p1, edges[j].p2, i));
