@@ -49,16 +49,16 @@ namespace EdgeClustering
 		    InitializeComponent();
 
             // initialize GraphDrawer with default settings
-            this.gdrawer = new GraphDrawer((int)canvas1.Width);
+            this.gdrawer = new GraphDrawer((int)GraphCanvas.Width);
             // The drawer must be a child of the canvas before the transform is attached, so the
             // zoom applies to everything the drawer paints.
-            this.canvas1.Children.Add(gdrawer);
+            this.GraphCanvas.Children.Add(gdrawer);
 
             this.transform = new ScaleTransform();
 		    this.gdrawer.RenderTransform = this.transform;
             // Zoom starts centred on the canvas; mouse moves later shift the centre to the cursor.
-            this.transform.CenterX = this.canvas1.Width / 2;
-		    this.transform.CenterY = this.canvas1.Height / 2;
+            this.transform.CenterX = this.GraphCanvas.Width / 2;
+		    this.transform.CenterY = this.GraphCanvas.Height / 2;
 
             // try to load settings from config file
             try
@@ -91,23 +91,23 @@ namespace EdgeClustering
 
 	    #region Methods
 	    #region EventHandling
-	    private void IsInitialized(object sender, EventArgs e)
+	    private void GraphCanvas_Initialized(object sender, EventArgs e)
 	    {
 
 	    }
 
-	    private void canvas1_MouseDown(object sender, MouseButtonEventArgs e)
+	    private void GraphCanvas_MouseDown(object sender, MouseButtonEventArgs e)
 	    {
-            mousePoint = e.GetPosition(canvas1);
+            mousePoint = e.GetPosition(GraphCanvas);
 
 	    }
 
-	    private void canvas1_MouseUp(object sender, MouseButtonEventArgs e)
+	    private void GraphCanvas_MouseUp(object sender, MouseButtonEventArgs e)
 	    {
 
 	    }
 
-	    private void slider1_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+	    private void ZoomSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
 	    {
 		    // Zoom factor comes straight from the slider value, with no lower bound enforced here,
 		    // unlike the mouse-wheel handler.
@@ -136,16 +136,16 @@ namespace EdgeClustering
 
 	    private void Window_MouseMove(object sender, MouseEventArgs e)
 	    {
-            var p = e.GetPosition(this.canvas1);
+            var p = e.GetPosition(this.GraphCanvas);
             // The zoom centre only follows the pointer while it is left of the canvas's right
             // edge, so moving over the settings panel leaves the centre unchanged.
-            if (p.X<=canvas1.Width)
+            if (p.X<=GraphCanvas.Width)
             {
                 this.transform.CenterX = p.X;
                 this.transform.CenterY = p.Y;  
             }
             
-            this.mousePoint = e.GetPosition(canvas1);
+            this.mousePoint = e.GetPosition(GraphCanvas);
 	    }
 
 
@@ -361,13 +361,13 @@ namespace EdgeClustering
             this.gdrawer.InvalidateVisual();
 	    }
 
-	    private void CustomColorPicker_SelectedColorChanged(Color obj)
+	    private void ControlMeshColor_SelectedColorChanged(Color obj)
 	    {
 	        GraphDrawer.Settings.ControlMeshColor = obj;
             this.gdrawer.InvalidateVisual();
 	    }
 
-	    private void CustomColorPicker_SelectedColorChanged_1(Color obj)
+	    private void EnhancedGraphColor_SelectedColorChanged(Color obj)
 	    {
             GraphDrawer.Settings.EnhancedGraphColor = obj;
             this.gdrawer.InvalidateVisual();
@@ -398,7 +398,7 @@ namespace EdgeClustering
             SegmentsVisibleCheckbox.IsChecked = GraphDrawer.Settings.segmentsVisible;
             ControlPointsVisibleCheckbox.IsChecked = GraphDrawer.Settings.controlPointsVisible;
             ControlMeshVisibleCheckbox.IsChecked = GraphDrawer.Settings.controlMeshVisible;
-            EnhancedGraphVisibleCeckbox.IsChecked = GraphDrawer.Settings.enhancedGraphVisible;
+            EnhancedGraphVisibleCheckbox.IsChecked = GraphDrawer.Settings.enhancedGraphVisible;
 
             SettingsCanvas.InvalidateVisual();
         }
@@ -447,9 +447,9 @@ namespace EdgeClustering
             gdrawer.InvalidateVisual();
 	    }
 
-	    private void EnhancedGraphVisibleCeckbox_Click(object sender, RoutedEventArgs e)
+	    private void EnhancedGraphVisibleCheckbox_Click(object sender, RoutedEventArgs e)
 	    {
-            GraphDrawer.Settings.enhancedGraphVisible = EnhancedGraphVisibleCeckbox.IsChecked == true;
+            GraphDrawer.Settings.enhancedGraphVisible = EnhancedGraphVisibleCheckbox.IsChecked == true;
             gdrawer.InvalidateVisual();
 	    }
 
@@ -496,7 +496,7 @@ namespace EdgeClustering
             this.GraphVisibleCheckbox.IsChecked = GraphDrawer.Settings.graphEdgesVisible;
             this.SegmentsVisibleCheckbox.IsChecked = GraphDrawer.Settings.segmentsVisible;
             this.SegmentNormalsVisibleCheckbox.IsChecked = GraphDrawer.Settings.controlMeshEdgesVisible;
-            this.EnhancedGraphVisibleCeckbox.IsChecked = GraphDrawer.Settings.enhancedGraphVisible;
+            this.EnhancedGraphVisibleCheckbox.IsChecked = GraphDrawer.Settings.enhancedGraphVisible;
             this.MergedSegmentsVisibleCheckbox.IsChecked = GraphDrawer.Settings.mergedSegmentsVisible;
             this.KDEPeaksVisibleCheckbox.IsChecked = GraphDrawer.Settings.kernelPeaksVisible;
             this.ControlPointsVisibleCheckbox.IsChecked = GraphDrawer.Settings.controlPointsVisible;
