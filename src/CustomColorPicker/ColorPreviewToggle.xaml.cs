@@ -17,8 +17,6 @@ namespace CustomColorPicker
 	public partial class ColorPreviewToggle : UserControl
 	{
 
-		private Color pc;
-
 		public static readonly DependencyProperty OriginalColorProperty
 			= DependencyProperty.Register(
 				"OriginalColor",

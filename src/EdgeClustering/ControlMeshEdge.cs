@@ -68,8 +68,8 @@ namespace EdgeClustering
 			// cover that case.
 			double m1 = p0.Y / p0.X;
 			Vector p3, p4, p5, p6;
-			double vYZero = 0f;
-			double sY = 0f;
+			double vYZero = 0;
+			double sY = 0;
 			Vector intersection;
 			for (int i = 0; i < edges.Count; i++)
 			{
@@ -83,11 +83,11 @@ namespace EdgeClustering
 
 					p5 = p4 - p3;
 
-					if (p0.X != 0f)
+					if (p0.X != 0)
 					{
 						vYZero = p5.Y - p5.X * m1;
 						// A zero denominator means parallel lines, which are skipped.
-						if (vYZero == 0f)
+						if (vYZero == 0)
 						{
 							continue;
 						}
@@ -96,7 +96,7 @@ namespace EdgeClustering
 
 						intersection = p3 + p5 * sY;
 					}
-					else if (p5.X == 0f)
+					else if (p5.X == 0)
 					{
 						continue;
 					}
