@@ -67,7 +67,7 @@ namespace EdgeClustering
 			// For a vertical mesh edge, p0.X is 0 and m1 is infinite; the else branches below
 			// cover that case.
 			double m1 = p0.Y / p0.X;
-			Vector p3, p4, p5, p6;
+			Vector p3, p4, p5;
 			double vYZero = 0;
 			double sY = 0;
 			Vector intersection;
